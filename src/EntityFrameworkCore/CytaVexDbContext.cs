@@ -1,7 +1,6 @@
 using CytaVex.Domain;
 using Microsoft.EntityFrameworkCore;
 using System;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using File = CytaVex.Domain.File;
