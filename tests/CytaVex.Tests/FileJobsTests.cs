@@ -146,7 +146,7 @@ public class FileJobsTests
             ParentFileId = Guid.NewGuid(), Version = 3, FileName = "a.pdf", ContentType = ".pdf", Content = new byte[] { 7 }
         });
         var path = Path.Join(Path.GetTempPath(), "CytaVexTemps", "a (v3).pdf");
-        System.IO.File.Delete(path);
+        if (System.IO.File.Exists(path)) System.IO.File.Delete(path);
 
         Assert.True(await store.Service.OpenFileById(archive.Id));
         Assert.Equal(new byte[] { 7 }, await System.IO.File.ReadAllBytesAsync(path));
