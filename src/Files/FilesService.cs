@@ -41,8 +41,7 @@ public class FilesService : CrudAppServiceBase<File, FileDto, Guid> , IFilesServ
     {
         try
         {
-            var file = await Repository.GetAsync(id);
-            return file;
+            return await Repository.GetAsync(id);
         }
         catch (Exception)
         {
